@@ -77,5 +77,16 @@ namespace PelviRix
                 }
             }
         }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static byte[] ReadFully(Stream input)
+        {
+            using (MemoryStream output = new MemoryStream())
+            {
+                input.CopyTo(output);
+
+                return output.ToArray();
+            }
+        }
     }
 }

@@ -1,0 +1,9 @@
+namespace PelviRix
+{
+    public class EZScanner
+    {
+        public EZScanner(Logger log)
+        {
+        }
+    }
+}
