@@ -33,10 +33,14 @@ internal static class ScanRun
         Environment.SetEnvironmentVariable("SCANHOST_PAGES", pages);
     }
 
-    public static string Start(string switches)
+    /// <summary>
+    /// Runs the engine that the switches choose; % stands for the folder and the engine's prefix
+    /// of the files it writes.
+    /// </summary>
+    public static string Start(string engine, string switches)
     {
         Parameters parameters = new Parameters();
-        new Parser("ScanHost.exe " + switches.Replace("%", Folder + Path.DirectorySeparatorChar), parameters).Parse();
+        new Parser("ScanHost.exe " + engine + " " + switches.Replace("%", File(engine)), parameters).Parse();
         Logger log = new Logger(Path.Combine(Folder, "run.log"), Logger.LogLevel.DETAILED);
         StringWriter output = new StringWriter();
         TextWriter console = Console.Out;
@@ -60,8 +64,8 @@ internal static class ScanRun
         return output.ToString();
     }
 
-    public static string File(string name)
+    public static string File(string engine, string name = "")
     {
-        return Path.Combine(Folder, name);
+        return Path.Combine(Folder, engine.TrimStart('/') + "_" + name);
     }
 }

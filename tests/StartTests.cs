@@ -74,4 +74,23 @@ public class StartTests
         Assert.Contains("normal line", File.ReadAllText(normal + ".LOG"));
         Assert.Contains("step line", File.ReadAllText(detailed + ".LOG"));
     }
+
+    [Fact]
+    public void Code_table_maps_page_sizes_both_ways_and_condition_codes_to_messages()
+    {
+        Assert.Equal("USLetter", CodeTable.GetCodeName(3));
+        Assert.Equal(11, CodeTable.GetCodeValue("a3"));
+        Assert.Equal(-1, CodeTable.GetCodeValue("Napkin"));
+        Assert.Equal("Bad value", CodeTable.GetMessage(10));
+        Assert.Equal(10, CodeTable.GetMessageCode("bad value"));
+    }
+
+    [Fact]
+    public void Flags_and_counts_read_bad_text_as_off_and_not_set()
+    {
+        Assert.True(ScanUtilities.IsEnabled(" Yes "));
+        Assert.False(ScanUtilities.IsEnabled("maybe"));
+        Assert.False(ScanUtilities.IsEnabled(AppSupport.pa(0x6dc)));
+        Assert.Equal(Parameters.INT_NOT_SET, ScanUtilities.ParseCount("12a"));
+    }
 }

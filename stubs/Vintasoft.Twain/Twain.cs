@@ -59,7 +59,7 @@ namespace Vintasoft.Twain
         public DeviceCapabilityValueBase GetCapabilityValue(string name)
         {
             int[] range = Ranges[name];
-            return new DeviceCapabilityValueBase(range[0], range[1], range[2], range[3], (int)typeof(VirtualSource).GetField(name).GetValue(this));
+            return new DeviceCapabilityValueBase(range[0], range[1], range[2], range[3]);
         }
 
         public Bitmap AcquireImage()
@@ -70,20 +70,22 @@ namespace Vintasoft.Twain
             }
             ImageAcquiringProgress?.Invoke(this, new ImageAcquiringProgressEventArgs(0));
             Bitmap image = NextPage();
-            ImageAcquiringProgress?.Invoke(this, new ImageAcquiringProgressEventArgs(100));
+            if (image != null)
+            {
+                ImageAcquiringProgress?.Invoke(this, new ImageAcquiringProgressEventArgs(100));
+            }
             return image;
         }
     }
 
     public class DeviceCapabilityValueBase
     {
-        public DeviceCapabilityValueBase(float minValue, float maxValue, float stepSize, float defaultValue, float currentValue)
+        public DeviceCapabilityValueBase(float minValue, float maxValue, float stepSize, float defaultValue)
         {
             MinValue = minValue;
             MaxValue = maxValue;
             StepSize = stepSize;
             DefaultValue = defaultValue;
-            CurrentValue = currentValue;
         }
 
         public float MinValue { get; }
@@ -93,8 +95,6 @@ namespace Vintasoft.Twain
         public float StepSize { get; }
 
         public float DefaultValue { get; }
-
-        public float CurrentValue { get; }
     }
 
     public class ImageAcquiringProgressEventArgs : EventArgs

@@ -41,9 +41,10 @@ namespace VirtualTwain
         public int[] PageSizes;
         public string[] ColorTypes = { "BW", "Gray", "Color" };
         public string[] Sources;
+        public int[] Rotations = { 0, 90, 180, 270 };
 
         /// <summary>
-        /// Threshold, contrast and brightness: minimum, maximum, step and default.
+        /// Threshold, contrast, brightness and JPEG quality: minimum, maximum, step and default.
         /// </summary>
         public Dictionary<string, int[]> Ranges;
 
@@ -59,9 +60,9 @@ namespace VirtualTwain
             return new List<T>
             {
                 new T { Name = "Virtual Flatbed", Resolutions = new float[] { 75, 150, 300, 600 }, PageSizes = new[] { 1, 3, 5 }, Sources = new[] { "Flatbed" },
-                        Ranges = new Dictionary<string, int[]> { { "Threshold", new[] { 0, 255, 1, 128 } }, { "Contrast", new[] { -100, 100, 1, 0 } }, { "Brightness", new[] { -100, 100, 1, 0 } } } },
+                        Ranges = new Dictionary<string, int[]> { { "Threshold", new[] { 0, 255, 1, 128 } }, { "Contrast", new[] { -100, 100, 1, 0 } }, { "Brightness", new[] { -100, 100, 1, 0 } }, { "JpegQuality", new[] { 1, 100, 1, 75 } } } },
                 new T { Name = "Virtual Feeder", CanDuplex = true, Resolutions = new float[] { 100, 200, 300 }, PageSizes = new[] { 1, 3, 4, 11 }, Sources = new[] { "Flatbed", "Feeder" },
-                        Ranges = new Dictionary<string, int[]> { { "Threshold", new[] { 0, 255, 1, 128 } }, { "Contrast", new[] { -1000, 1000, 10, 0 } }, { "Brightness", new[] { -1000, 1000, 10, 0 } } } }
+                        Ranges = new Dictionary<string, int[]> { { "Threshold", new[] { 0, 255, 1, 128 } }, { "Contrast", new[] { -1000, 1000, 10, 0 } }, { "Brightness", new[] { -1000, 1000, 10, 0 } }, { "JpegQuality", new[] { 1, 100, 1, 75 } } } }
             };
         }
 
