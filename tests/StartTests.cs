@@ -62,9 +62,9 @@ public class StartTests
     [Fact]
     public void Log_writes_detailed_lines_only_at_the_detailed_level()
     {
-        string normal = Path.GetTempFileName(), detailed = Path.GetTempFileName();
+        string normal = Path.GetTempFileName(), detailed = Path.GetTempFileName(), encrypted = Path.GetTempFileName();
 
-        foreach (Logger log in new[] { new Logger(normal, Logger.LogLevel.NORMAL), new Logger(detailed, Logger.LogLevel.DETAILED) })
+        foreach (Logger log in new[] { new Logger(normal, Logger.LogLevel.NORMAL), new Logger(detailed, Logger.LogLevel.DETAILED), new Logger(encrypted, Logger.LogLevel.NORMAL, true) })
         {
             log.WriteLine("step line", Logger.LogLevel.DETAILED);
             log.WriteLine("normal line");
@@ -73,6 +73,7 @@ public class StartTests
         Assert.DoesNotContain("step line", File.ReadAllText(normal + ".LOG"));
         Assert.Contains("normal line", File.ReadAllText(normal + ".LOG"));
         Assert.Contains("step line", File.ReadAllText(detailed + ".LOG"));
+        Assert.DoesNotContain("normal line", File.ReadAllText(encrypted + ".LOG"));
     }
 
     [Fact]

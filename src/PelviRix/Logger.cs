@@ -205,7 +205,7 @@ namespace PelviRix
 
                 try
                 {
-                    File.AppendAllText(logFile, stringBuilder.ToString());
+                    File.AppendAllText(logFile, isEncrypted ? Crypto.EncryptStringAES(stringBuilder.ToString(), EncryptionKey) + "\r\n" : stringBuilder.ToString());
                 }
                 catch (Exception)
                 {
@@ -233,7 +233,8 @@ namespace PelviRix
                 {
                 }
 
-                int lineNumber = new StackTrace(ex, true).GetFrame(0).GetFileLineNumber();
+                StackTrace lineTrace = new StackTrace(ex, true);
+                int lineNumber = lineTrace.GetFrame(lineTrace.FrameCount - 1).GetFileLineNumber();
                 bool translationFailed = false;
                 string error = string.Empty;
 
@@ -280,7 +281,9 @@ namespace PelviRix
             {
                 try
                 {
-                    File.AppendAllText(logFile, "[" + DateTime.Now + "] " + message);
+                    string text = "[" + DateTime.Now + "] " + message;
+
+                    File.AppendAllText(logFile, isEncrypted ? Crypto.EncryptStringAES(text, EncryptionKey) + "\r\n" : text);
                 }
                 catch (Exception)
                 {
