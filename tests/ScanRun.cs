@@ -54,7 +54,7 @@ internal static class ScanRun
             }
             else
             {
-                j.ScanRunner.RunScan(parameters, log, new EZScanner(log));
+                ScanRunner.RunScan(parameters, log, new EZScanner(log));
             }
         }
         finally

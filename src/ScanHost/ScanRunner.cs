@@ -1,8 +1,7 @@
-namespace j
+namespace ScanHost
 {
     using System;
     using PelviRix;
-    using ScanHost;
 
     /// <summary>
     /// Runs the first engine: opens the scanner, lists, or applies the settings and scans, and
