@@ -119,10 +119,8 @@ namespace PelviRix
                     ObjectQuery query = new ObjectQuery(AppSupport.pa(1678));
                     ManagementObjectSearcher managementObjectSearcher = new ManagementObjectSearcher(query);
 
-                    foreach (ManagementBaseObject managementBaseObject in managementObjectSearcher.Get())
+                    foreach (ManagementObject managementObject in managementObjectSearcher.Get())
                     {
-                        ManagementObject managementObject = (ManagementObject)managementBaseObject;
-
                         try
                         {
                             list.Add(" > OS Version = " + managementObject[AppSupport.pa(1717)]);
@@ -196,9 +194,7 @@ namespace PelviRix
             if (logLevel >= LogLevel.DETAILED)
             {
                 StringBuilder stringBuilder = new StringBuilder();
-                List<string> systemInfo = this.GetSystemInfo();
-
-                foreach (string value in systemInfo)
+                foreach (string value in this.GetSystemInfo())
                 {
                     stringBuilder.Append(value).Append("\r\n");
                 }
